@@ -654,6 +654,7 @@ namespace RewindRecPos
 			{
 				MessageBox.Show("No input device detected and/or connected: the program will now close. Please, try to plug a microphone into the sound card or an external audio device into the Line-In before launching again the program.");			
 				this.Close();
+				return;
 			}
             audioSoundRecorder1.InitRecordingSystem();
 			for (short nCont = 0; nCont < nCount; nCont++)
