@@ -145,11 +145,7 @@ namespace RewindRecPos
 
 		private void buttonOK_Click(object sender, System.EventArgs e)
 		{
-			//Keep the choice: nothing to choose leaves the dialog open
-			if (listBoxCodecs.SelectedIndex < 0 || listBoxFormats.SelectedIndex < 0)
-			{
-				return;
-			}
+			//Keep the choice
 			m_ACMCodec = (short)listBoxCodecs.SelectedIndex;
 			m_ACMCodecFormat = (short)listBoxFormats.SelectedIndex;
 			this.DialogResult = DialogResult.OK;

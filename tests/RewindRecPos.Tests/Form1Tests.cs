@@ -17,20 +17,31 @@ namespace RewindRecPos.Tests
 		private const int CHANNEL_FRAMES = 11025;
 		private string m_strFolder = Path.Combine(Path.GetTempPath(), "rewindrecpos-" + Guid.NewGuid().ToString("N"));
 		private Form1 m_form;
+		// Under Mono an exception in an event handler is only reported here, and the program goes on
+		private Exception m_exception;
 
 		public Form1Tests()
 		{
 			Environment.SetEnvironmentVariable("RECORDER_DEVICES", m_strFolder);
 			Directory.CreateDirectory(m_strFolder);
+			Application.ThreadException += OnThreadException;
 		}
 
+		private void OnThreadException(object sender, ThreadExceptionEventArgs e)
+		{
+			m_exception = e.Exception;
+		}
+
+		// Closing the window after a recording frees the waveform bitmap, which must not fail either
 		public void Dispose()
 		{
 			if (m_form != null && !m_form.IsDisposed)
 			{
 				m_form.Close();
 			}
+			Application.ThreadException -= OnThreadException;
 			Directory.Delete(m_strFolder, true);
+			Assert.Null(m_exception);
 		}
 
 		// A channel of a quarter of a second whose frames can be told apart: frame n is (n, -n)
@@ -209,12 +220,8 @@ namespace RewindRecPos.Tests
 		public void DevicesThatCantBeUsedAreRefused()
 		{
 			// No device: the program says so and closes, without running on through the load
-			Exception exception = null;
-			ThreadExceptionEventHandler handler = (sender, e) => exception = e.Exception;
-			Application.ThreadException += handler;
 			Assert.Equal(1, Answer("MessageBoxForm", form => form.Close(), Start));
-			Application.ThreadException -= handler;
-			Assert.Null(exception);
+			Assert.Null(m_exception);
 			Assert.True(m_form.IsDisposed);
 
 			// A device with no readable channel: the previous device stays
