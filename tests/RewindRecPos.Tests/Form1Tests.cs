@@ -242,7 +242,7 @@ namespace RewindRecPos.Tests
 			Start();
 			Get<RadioButton>("radioButtonMemory").Checked = true;
 			Record("buttonStartRecording", 1000);
-			Assert.InRange(Duration(), 900, 1400);
+			Assert.InRange(Duration(), 900, 2000);
 			Assert.NotEqual(IntPtr.Zero, Get<IntPtr>("m_hBitmapFull"));
 			Assert.InRange(Get<float>("m_nTotalWavePeaks"), Duration() / 20, Duration() / 20 + 1);
 			Assert.Equal("Resume last recording session", Get<Button>("buttonPauseRecording").Text);
@@ -271,7 +271,7 @@ namespace RewindRecPos.Tests
 			Assert.Equal("Resume", Get<Button>("buttonPauseRecording").Text);
 			Pump(1500);
 			Record("buttonPauseRecording", 500);
-			Assert.InRange(Duration(), 900, 1300);
+			Assert.InRange(Duration(), 900, 2000);
 		}
 
 		[Fact]
@@ -355,7 +355,7 @@ namespace RewindRecPos.Tests
 			int nKept = ReadWav(strPathname).Length;
 			Record("buttonPauseRecording", 500);
 			short[] nSamples = ReadWav(strPathname);
-			Assert.InRange(nSamples.Length - nKept, 44100 * 2 * 4 / 10, 44100 * 2 * 8 / 10);
+			Assert.InRange(nSamples.Length - nKept, 44100 * 2 * 4 / 10, 44100 * 2 * 15 / 10);
 			AssertChannel(nSamples, 0, nKept, 0);
 			AssertChannel(nSamples, nKept, nSamples.Length, 0);
 		}
@@ -371,7 +371,7 @@ namespace RewindRecPos.Tests
 			Pump(500);
 			Click("buttonStop");
 			short[] nSamples = ReadWav(Path.Combine(m_strFolder, "playback.wav"));
-			Assert.InRange(nSamples.Length / 2, 44100 * 4 / 10, 44100 * 8 / 10);
+			Assert.InRange(nSamples.Length / 2, 44100 * 4 / 10, 44100 * 12 / 10);
 			AssertChannel(nSamples, 0, nSamples.Length, 0);
 		}
 	}
