@@ -277,7 +277,7 @@ namespace AudioSoundRecorder
 				case enumEncodingFormats.AE_AAC: strArguments = "-c:a aac -f " + (m_recorder.EncodeAacWrapInMP4 ? "mp4" : "adts"); break;
 				default: strArguments = ACM.GetArguments(); break;
 			}
-			ProcessStartInfo info = new ProcessStartInfo("ffmpeg", "-y -loglevel error -f s16le -ar 44100 -ac 2 -i - " + strArguments + " \"" + strPathname + "\"");
+			ProcessStartInfo info = new ProcessStartInfo("ffmpeg", "-y -loglevel error -f s16le -ar " + WavFile.FREQUENCY + " -ac 2 -i - " + strArguments + " \"" + strPathname + "\"");
 			info.UseShellExecute = false;
 			info.RedirectStandardInput = true;
 			using (Process ffmpeg = Process.Start(info))
