@@ -575,14 +575,22 @@ namespace RewindRecPos
 			int audioResourceXpos = m_nRewindPosInPixels;
 			Bitmap lBitmap;
     
-			lBitmap = new Bitmap(Image.FromHbitmap(hBitmap), nSoundWidth, nSoundHeight);
+			Image lImage = Image.FromHbitmap(hBitmap);
+			lBitmap = new Bitmap(lImage, nSoundWidth, nSoundHeight);
 			graphics.DrawImage(lBitmap, 0, 0, nSoundWidth, nSoundHeight);
 			graphics.DrawLine(cursor_pen, audioResourceXpos, 0, audioResourceXpos, nSoundHeight);
+			lBitmap.Dispose();
+			lImage.Dispose();
+			cursor_pen.Dispose();
 		}
 
 		private void AnalyzeSound()
 		{            
 			//Analyze the sound
+			if (m_hBitmapFull != IntPtr.Zero) 
+			{
+				DeleteObject(m_hBitmapFull);
+			}
 			m_hBitmapFull = IntPtr.Zero;
 			pictureBoxFull.Refresh();
 			labelStatus.Text = "Status: Analyzing waveform ...";
@@ -632,6 +640,10 @@ namespace RewindRecPos
 			m_nRewindPosInPixels = 0;
 			m_nRewindPosInMs = 0;
 			m_nTotalWavePeaks = 0;
+			if (m_hBitmapFull != IntPtr.Zero) 
+			{
+				DeleteObject(m_hBitmapFull);
+			}
 			m_hBitmapFull = IntPtr.Zero;
 			pictureBoxFull.Refresh();
 
@@ -868,6 +880,10 @@ namespace RewindRecPos
 			buttonPauseRecording.Text = "Pause";
 			buttonPlay.Enabled = false;
 			buttonStop.Enabled = false;
+			if (m_hBitmapFull != IntPtr.Zero) 
+			{
+				DeleteObject(m_hBitmapFull);
+			}
 			m_hBitmapFull = IntPtr.Zero;
 			pictureBoxFull.Refresh();
 

@@ -188,6 +188,24 @@ namespace RewindRecPos.Tests
 			return strPathname;
 		}
 
+		[System.Runtime.InteropServices.DllImport("libc")]
+		private static extern MallInfo mallinfo2();
+		private struct MallInfo { public UIntPtr arena, ordblks, smblks, hblks, hblkhd, usmblks, fsmblks, uordblks, fordblks, keepcost; }
+
+		// Asserts that 100 rounds of the action leave under half a megabyte more held by malloc, where
+		// libgdiplus keeps its bitmaps: one waveform bitmap of a second's recording is some 15 KB
+		private static void AssertFreed(Action round)
+		{
+			MallInfo info = mallinfo2();
+			long nHeld = (long)info.uordblks + (long)info.hblkhd;
+			for (int n = 0; n < 100; n++)
+			{
+				round();
+			}
+			info = mallinfo2();
+			Assert.InRange((long)info.uordblks + (long)info.hblkhd - nHeld, long.MinValue, 1 << 19);
+		}
+
 		private static string Probe(string strPathname)
 		{
 			ProcessStartInfo info = new ProcessStartInfo("ffprobe", "-v error -show_entries stream=codec_name,sample_rate,channels -of csv=p=0 \"" + strPathname + "\"");
@@ -246,6 +264,17 @@ namespace RewindRecPos.Tests
 			Assert.NotEqual(IntPtr.Zero, Get<IntPtr>("m_hBitmapFull"));
 			Assert.InRange(Get<float>("m_nTotalWavePeaks"), Duration() / 20, Duration() / 20 + 1);
 			Assert.Equal("Resume last recording session", Get<Button>("buttonPauseRecording").Text);
+
+			// Painting, analysing, a new recording and a new format each free the waveform bitmaps they are done
+			// with. Only painting needs the window shown; hidden, the progress bar isn't redrawn, which under Mono
+			// holds memory of its own
+			PictureBox pictureBox = Get<PictureBox>("pictureBoxFull");
+			AudioSoundRecorder.WaveAnalysisDoneEventArgs done = new AudioSoundRecorder.WaveAnalysisDoneEventArgs { nTotalPeaksDetected = pictureBox.Width, fPeakDurationInMs = 20 };
+			AssertFreed(() => pictureBox.Refresh());
+			m_form.Hide();
+			AssertFreed(() => typeof(Form1).GetMethod("AnalyzeSound", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(m_form, null));
+			AssertFreed(() => { Call("audioSoundRecorder1_WaveAnalysisDone", done); Call("audioSoundRecorder1_RecordingStarted", EventArgs.Empty); });
+			AssertFreed(() => { Call("audioSoundRecorder1_WaveAnalysisDone", done); Call("radioButtonWav_MouseUp", null); });
 		}
 
 		[Fact]
