@@ -1113,25 +1113,24 @@ namespace RewindRecPos
 			labelRewindPosition.Enabled = true;
 			buttonRewind.Enabled = true;
     
-			float nMsPerPixel;
+			float fPeaksPerPixel;
 			if (pictureBoxFull.Width < m_nTotalWavePeaks) 
 			{
-				// The name says milliseconds, but this ratio is wave peaks per pixel. It stays 1
-				// when the box is at least as wide as the peak count, because the box was then
-				// sized to one pixel per peak.
-				nMsPerPixel = m_nTotalWavePeaks / pictureBoxFull.Width;
+				// This stays 1 when the box is at least as wide as the peak count, because the box
+				// was then sized to one pixel per peak.
+				fPeaksPerPixel = m_nTotalWavePeaks / pictureBoxFull.Width;
 			}
 			else 
 			{
-				nMsPerPixel = 1;
+				fPeaksPerPixel = 1;
 			}
-			float nPeakDurationInMs;
+			float fPixelDurationInMs;
 			// Milliseconds covered by one pixel. With 1090 peaks in a 545-pixel box and 20 ms
 			// peaks, this is 2 × 20 = 40 ms per pixel, so a click at x = 100 rewinds to 4000 ms.
-			nPeakDurationInMs = m_fPeakDurationInMs * nMsPerPixel;
+			fPixelDurationInMs = m_fPeakDurationInMs * fPeaksPerPixel;
 
 			//Using the current mouse position and the waveanalyzer object resolution, get rewind position in milliseconds
-			m_nRewindPosInMs = (int)(nPeakDurationInMs * m_nRewindPosInPixels);
+			m_nRewindPosInMs = (int)(fPixelDurationInMs * m_nRewindPosInPixels);
             			
 			//Display indexes
 			labelRewindPosition.Text = "Rewind position: " + audioSoundRecorder1.GetFormattedTime(m_nRewindPosInMs, false, true);
