@@ -550,10 +550,9 @@ namespace RewindRecPos
 			m_nCurrInputChannel = audioSoundRecorder1.GetInputDeviceChannelDefault(m_nCurrInputDevice);
 			// Setting the index fires the channel handler, which writes the channel back as the
 			// device default.
-			comboInputChannels.SelectedIndex = (int)m_nCurrInputChannel;
+			comboInputChannels.SelectedIndex = m_nCurrInputChannel;
 
-			short nInputDeviceIndex = (short)comboInputDevices.SelectedIndex;
-            short nCount = audioSoundRecorder1.GetSupportedRecordFormatsCount(nInputDeviceIndex);
+			audioSoundRecorder1.GetSupportedRecordFormatsCount((short)comboInputDevices.SelectedIndex);
 		}
 
 		//Sound Object can also draw it's full waveform
@@ -565,20 +564,17 @@ namespace RewindRecPos
 				return;
 			}
 
-			IntPtr hBitmap = m_hBitmapFull;
-
 			Pen cursor_pen = new Pen(Color.DarkGreen, 1);
 			// The cursor line is drawn at the rewind pixel, so with no rewind point it sits at the
 			// left edge.
 			int nSoundWidth = pictureBoxFull.Width;
 			int nSoundHeight = pictureBoxFull.Height;
-			int audioResourceXpos = m_nRewindPosInPixels;
 			Bitmap lBitmap;
     
-			Image lImage = Image.FromHbitmap(hBitmap);
+			Image lImage = Image.FromHbitmap(m_hBitmapFull);
 			lBitmap = new Bitmap(lImage, nSoundWidth, nSoundHeight);
 			graphics.DrawImage(lBitmap, 0, 0, nSoundWidth, nSoundHeight);
-			graphics.DrawLine(cursor_pen, audioResourceXpos, 0, audioResourceXpos, nSoundHeight);
+			graphics.DrawLine(cursor_pen, m_nRewindPosInPixels, 0, m_nRewindPosInPixels, nSoundHeight);
 			lBitmap.Dispose();
 			lImage.Dispose();
 			cursor_pen.Dispose();
@@ -678,7 +674,7 @@ namespace RewindRecPos
 			m_nCurrInputDevice = 0;
 			// Going from no selection to index 0 fires the device handler, which verifies the
 			// device and fills the channel combo before the explicit call below.
-			comboInputDevices.SelectedIndex = (int)m_nCurrInputDevice;
+			comboInputDevices.SelectedIndex = m_nCurrInputDevice;
 			
 			UpdateInputCombos();
 
@@ -948,7 +944,7 @@ namespace RewindRecPos
 		}
 
 		private void comboInputDevices_SelectedIndexChanged(object sender, System.EventArgs e) {
-			short nNewInputDeviceIndex, nInputDeviceIndex;
+			short nNewInputDeviceIndex;
 			nNewInputDeviceIndex = (short)(comboInputDevices.SelectedIndex);
 
 			if (audioSoundRecorder1.VerifyDirectSoundInputDevice(nNewInputDeviceIndex) == AudioSoundRecorder.enumErrorCodes.MMSYSERR_NOERROR) 
@@ -959,10 +955,9 @@ namespace RewindRecPos
 			else 
 			{
 				MessageBox.Show("The selected device is not accessible");
-				nInputDeviceIndex = m_nCurrInputDevice;
 				// Putting the previous index back fires this handler again with the old device,
 				// which is verified again.
-				comboInputDevices.SelectedIndex = (int)nInputDeviceIndex;
+				comboInputDevices.SelectedIndex = m_nCurrInputDevice;
 			}
 
 		}
@@ -1033,7 +1028,7 @@ namespace RewindRecPos
 
 		private void audioSoundRecorder1_WaveAnalysisPerc(object sender, AudioSoundRecorder.WaveAnalysisPercEventArgs e) {
 			//This event is sent periodically during sound analysis
-			progressBar1.Value = (int)(e.nPercentage);
+			progressBar1.Value = e.nPercentage;
 		}
 
 		private void audioSoundRecorder1_WaveAnalysisStart(object sender, EventArgs e) {
