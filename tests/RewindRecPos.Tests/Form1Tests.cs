@@ -85,7 +85,7 @@ namespace RewindRecPos.Tests
 			return nSamples;
 		}
 
-		// Asserts that the samples are the channel's, looped from its start, from frame nFirst on
+		// Asserts that samples nFrom to nTo are the channel's, looped, with sample nFrom in channel frame nFirstChannelFrame
 		private static void AssertChannel(short[] nSamples, int nFrom, int nTo, long nFirstChannelFrame)
 		{
 			for (int n = nFrom; n < nTo; n++)
