@@ -552,7 +552,7 @@ namespace RewindRecPos
 			// device default.
 			comboInputChannels.SelectedIndex = m_nCurrInputChannel;
 
-			audioSoundRecorder1.GetSupportedRecordFormatsCount((short)comboInputDevices.SelectedIndex);
+			audioSoundRecorder1.GetSupportedRecordFormatsCount(m_nCurrInputDevice);
 		}
 
 		//Sound Object can also draw it's full waveform
@@ -949,7 +949,7 @@ namespace RewindRecPos
 
 			if (audioSoundRecorder1.VerifyDirectSoundInputDevice(nNewInputDeviceIndex) == AudioSoundRecorder.enumErrorCodes.MMSYSERR_NOERROR) 
 			{
-				m_nCurrInputDevice = (short)(comboInputDevices.SelectedIndex);
+				m_nCurrInputDevice = nNewInputDeviceIndex;
 				UpdateInputCombos();
 			}
 			else 
